@@ -53,11 +53,13 @@ namespace RPGCreationKit
         [SerializeField] private TextMeshProUGUI FExtension;
         [SerializeField] public string FileDir;
 
+        public static string ScreenshotsFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "My Games", "Firstborn", "Screenshots");
+
         public void RefreshAvatarList()
         {
             // Only top-level directories are taken, one per avatar. Directory.GetDirectories
             // throws if the base folder does not exist.
-            Folders = Directory.GetDirectories(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\My Games\\Firstborn\\Screenshots", "*", SearchOption.TopDirectoryOnly);
+            Folders = Directory.GetDirectories(ScreenshotsFolder, "*", SearchOption.TopDirectoryOnly);
             for (int i = 0; i < Folders.Length; i++)
             {
                 GameObject A = Instantiate(FolderPrefab, FoldersContainer);
@@ -65,8 +67,8 @@ namespace RPGCreationKit
                 // refresh or the buttons double.
                 CreatedFolderPrefab.Add(A);
                 // Takes the first path segment after the screenshots folder. For example,
-                // "...\Screenshots\Aria" gives "Aria". It relies on backslash separators.
-                string Okay = Folders[i].Split(new string[] { "Firstborn\\Screenshots\\" }, System.StringSplitOptions.None)[1].Split(@"\", System.StringSplitOptions.None)[0].Trim();
+                // "...\Screenshots\Aria" gives "Aria", with the platform's separator.
+                string Okay = Folders[i].Split(new string[] { Path.Combine("Firstborn", "Screenshots") + Path.DirectorySeparatorChar }, System.StringSplitOptions.None)[1].Split(Path.DirectorySeparatorChar.ToString(), System.StringSplitOptions.None)[0].Trim();
                 
 
                 AvatarFolderName VA = A.GetComponent<AvatarFolderName>();
@@ -83,13 +85,13 @@ namespace RPGCreationKit
         /// </summary>
         public void RefreshScreenshotList()
         {
-            Folders = Directory.GetDirectories(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\My Games\\Firstborn\\Screenshots", "*", SearchOption.TopDirectoryOnly);
+            Folders = Directory.GetDirectories(ScreenshotsFolder, "*", SearchOption.TopDirectoryOnly);
             for (int i = 0; i < Folders.Length; i++)
             {
                 GameObject A = Instantiate(FolderPrefab, FoldersContainer);
                 CreatedFolderPrefab.Add(A);
 
-                string Okay = Folders[i].Split(new string[] { "Firstborn\\Screenshots\\" }, System.StringSplitOptions.None)[1].Split(@"\", System.StringSplitOptions.None)[0].Trim();
+                string Okay = Folders[i].Split(new string[] { Path.Combine("Firstborn", "Screenshots") + Path.DirectorySeparatorChar }, System.StringSplitOptions.None)[1].Split(Path.DirectorySeparatorChar.ToString(), System.StringSplitOptions.None)[0].Trim();
                 Debug.Log(Okay);
 
                 AvatarFolderName VA = A.GetComponent<AvatarFolderName>();

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace RPGCreationKit
+{
+    public class ButtonSounds : MonoBehaviour
+    {
+        public AudioSource source;
+    }
+}

@@ -1,0 +1,6 @@
+namespace RPGCreationKit.Dice_System
+{
+    public class DiceSystem
+    {
+    }
+}

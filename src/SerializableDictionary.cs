@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace RPGCreationKit
+{
+    [System.Serializable]
+    public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
+    {
+    }
+}
