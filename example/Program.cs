@@ -3,17 +3,22 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using CommunityStandIn;
 using RPGCreationKit;
 using RPGCreationKit.CellsSystem;
 using RPGCreationKit.Inventory;
 using RPGCreationKit.Player;
 using RPGCreationKit.SaveSystem;
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 Scene scene = Scene.Build(args);
+Console.WriteLine("Community gallery replacement: " + scene.community.url + ", images in " + scene.community.folder);
 scene.PrintChanges();
 for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
 {
@@ -32,6 +37,12 @@ public class Scene
     public SunLightManager sun;
     public Light sunLight;
     public Material starsMaterial;
+    public MyGallery gallery;
+    public OnlineAccountHandler account;
+    public CommunityGallery community;
+    public Transform foldersContainer;
+    public Transform imagesContainer;
+    public TextMeshProUGUI imageTitle, imageDescription, place, time, extension;
     readonly Dictionary<string, string> printed = new Dictionary<string, string>();
 
     /// <summary>
@@ -61,8 +72,6 @@ public class Scene
         scene.lockpicking.LockpickItemID = PickID;
         scene.lockpicking.backgroundUI = new GameObject("Background");
         scene.lockpicking.lockpickingUI = new GameObject("LockpickingUI");
-        scene.lockpicking.backgroundUI.SetActive(false);
-        scene.lockpicking.lockpickingUI.SetActive(false);
         scene.lockpicking.PickSprite = (RectTransform)new GameObject("Pick").transform;
         scene.lockpicking.audioSource = scene.lockpicking.gameObject.AddComponent<AudioSource>();
         scene.lockpicking.pickAttempt = new AudioClip { name = "pickAttempt" };
@@ -89,9 +98,38 @@ public class Scene
         stars.AddComponent<ParticleSystem>();
         scene.starsMaterial = stars.AddComponent<Renderer>().sharedMaterial = new Material { color = new Color(1, 1, 1) };
         RenderSettings.skybox = new Material();
-        Serialize(scene.sun, "DirectionalLight", scene.sunLight);
-        Serialize(scene.sun, "StarsSky", stars.transform);
-        Serialize(scene.sun, "Player", scene.player.transform);
+        Serialize(scene.sun, ("DirectionalLight", scene.sunLight), ("StarsSky", stars.transform), ("Player", scene.player.transform));
+
+        scene.gallery = scene.Add<MyGallery>("MyGallery");
+        scene.account = scene.gallery.gameObject.AddComponent<OnlineAccountHandler>();
+        scene.account.BearerID = Guid.NewGuid().ToString("N");
+        scene.community = new CommunityGallery(scene.account.BearerID, Directory.CreateTempSubdirectory("community-gallery-").FullName);
+        System.Environment.SetEnvironmentVariable("STANDIN_REDIRECT", "https://community.example " + scene.community.url);
+        scene.gallery.source = scene.gallery.gameObject.AddComponent<AudioSource>();
+        scene.gallery.CreatedImagePrefab = new List<GameObject>();
+        scene.foldersContainer = Panel("Folders", null, 300, 600).transform;
+        scene.imagesContainer = Panel("Images", null, 900, 600).transform;
+        scene.gallery.BigImageContainer = Panel("BigImageContainer", null, 640, 360);
+        scene.gallery.BigImageContainer.SetActive(false);
+        scene.gallery.BigImage = Panel("BigImage", scene.gallery.BigImageContainer, 0, 0).AddComponent<RawImage>();
+        scene.gallery.BigImageCloseButton = new GameObject("Close");
+        TextMeshProUGUI[] labels = new[] { "Title", "Description", "Place", "Time", "Extension" }.Select(name => new GameObject(name).AddComponent<TextMeshProUGUI>()).ToArray();
+        (scene.imageTitle, scene.imageDescription, scene.place, scene.time, scene.extension) = (labels[0], labels[1], labels[2], labels[3], labels[4]);
+
+        GameObject screenshotPrefab = Panel("Screenshot", null, 160, 90);
+        ScreenShotContent content = screenshotPrefab.AddComponent<ScreenShotContent>();
+        content.Screenshot = Panel("Image", screenshotPrefab, 0, 0);
+        content.Screenshot.AddComponent<RawImage>();
+        content.Image = content.Screenshot.AddComponent<ButtonSounds>();
+        content.DeleteButton = Panel("Delete", screenshotPrefab, 0, 0).AddComponent<ButtonSounds>();
+        GameObject folderPrefab = new GameObject("Folder");
+        folderPrefab.AddComponent<ButtonSounds>();
+        AvatarFolderName folderButton = folderPrefab.AddComponent<AvatarFolderName>();
+        folderButton.AvatarName = Panel("Name", folderPrefab, 0, 0).AddComponent<TextMeshProUGUI>();
+        folderButton.ScreenshotPrefab = screenshotPrefab;
+        Serialize(scene.gallery, ("OAH", scene.account), ("MyGalleryGO", scene.gallery.gameObject), ("FoldersContainer", scene.foldersContainer),
+            ("CreatedFolderPrefab", new List<GameObject>()), ("FolderPrefab", folderPrefab), ("ImagesContainer", scene.imagesContainer),
+            ("ImageTitle", scene.imageTitle), ("ImageDescription", scene.imageDescription), ("FPlace", scene.place), ("FTime", scene.time), ("FExtension", scene.extension));
 
         MonoBehaviour.RunFrame(scene.roots);
         return scene;
@@ -104,12 +142,33 @@ public class Scene
         return gameObject.AddComponent<T>();
     }
 
-    /// <summary>
-    /// Sets a field as the engine's serializer would from the scene file.
-    /// </summary>
-    static void Serialize(object target, string field, object value)
+    static GameObject Panel(string name, GameObject parent, float width, float height)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        var panel = new GameObject(name);
+        panel.transform.parent = parent?.transform;
+        ((RectTransform)panel.transform).sizeDelta = new Vector2(width, height);
+        return panel;
+    }
+
+    /// <summary>
+    /// Sets fields as the engine's serializer would from the scene file.
+    /// </summary>
+    static void Serialize(object target, params (string Field, object Value)[] fields)
+    {
+        foreach ((string field, object value) in fields)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+    }
+
+    public List<AvatarFolderName> Folders()
+    {
+        return foldersContainer.Cast<Transform>().Where(folder => folder.gameObject.activeSelf).Select(folder => folder.GetComponent<AvatarFolderName>()).ToList();
+    }
+
+    ScreenShotContent Screenshot(string index)
+    {
+        return gallery.CreatedImagePrefab[int.Parse(index)].GetComponent<ScreenShotContent>();
     }
 
     static Gradient NightToDay(Color night, Color day, float nightAlpha, float dayAlpha)
@@ -149,8 +208,27 @@ public class Scene
                 case "wait":
                     Wait(Number(words[1]));
                     break;
+                case "gallery":
+                    gallery.ClearAllFolders();
+                    gallery.RefreshAvatarList();
+                    break;
+                case "open":
+                    Folders()[int.Parse(words[1])].OpenFolder();
+                    break;
+                case "expand":
+                    Screenshot(words[1]).ExpandThisImage();
+                    break;
+                case "delete":
+                    Screenshot(words[1]).DeleteMe();
+                    break;
+                case "upload":
+                    string[] typed = line.Substring(line.IndexOf("upload") + 6).Split('|');
+                    imageTitle.text = typed[0].Trim();
+                    imageDescription.text = typed[1].Trim();
+                    gallery.UploadImage();
+                    break;
                 default:
-                    Console.WriteLine("Unknown command '" + line + "'. Commands: pick LEVEL, move X SECONDS, attempt, close, wait SECONDS, quit");
+                    Console.WriteLine("Unknown command '" + line + "': the README lists the commands.");
                     break;
             }
         }
@@ -173,6 +251,12 @@ public class Scene
         }
     }
 
+    static string Describe(ScreenShotContent shot)
+    {
+        Texture texture = shot.Screenshot.GetComponent<RawImage>().texture;
+        return Path.GetFileName(shot.FileDir) + (texture == null ? " no texture" : " " + texture.width + "x" + texture.height) + (File.Exists(shot.FileDir) ? "" : " (deleted)");
+    }
+
     public void PrintChanges()
     {
         var report = new (string Name, object Value)[]
@@ -189,7 +273,10 @@ public class Scene
             ("light colour", sunLight.color),
             ("fog density", RenderSettings.fogDensity.ToString("F3")),
             ("skybox exposure", RenderSettings.skybox.GetFloat("_Exposure").ToString("F2")),
-            ("stars alpha", starsMaterial.color.a.ToString("F2"))
+            ("stars alpha", starsMaterial.color.a.ToString("F2")),
+            ("folders", string.Join(", ", Folders().Select((folder, index) => index + " " + folder.AvatarName.text))),
+            ("screenshots", string.Join(", ", gallery.CreatedImagePrefab.Select((shot, index) => index + " " + Describe(shot.GetComponent<ScreenShotContent>())))),
+            ("expanded", gallery.BigImageContainer.activeSelf ? place.text + ", " + time.text + ", " + extension.text + ", big image " + gallery.BigImage.rectTransform.sizeDelta : "none")
         };
         foreach ((string name, object value) in report)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,7 @@ using RPGCreationKit;
 using RPGCreationKit.Inventory;
 using RPGCreationKit.SaveSystem;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,14 +29,8 @@ public class GameTests
         TextWriter before = Console.Out;
         var output = new StringWriter();
         Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(before);
-        }
+        action();
+        Console.SetOut(before);
         return output.ToString();
     }
 
@@ -79,17 +75,11 @@ public class GameTests
     }
 
     [Fact]
-    public void PickingIsRefusedForAnImpossibleLock()
+    public void AnImpossibleLockIsRefusedAndCloseStopsPicking()
     {
         Scene scene = Scene.Build();
         scene.Execute("pick Impossible");
         AssertStopped(scene);
-    }
-
-    [Fact]
-    public void CloseStopsPicking()
-    {
-        Scene scene = Scene.Build();
         scene.Execute("pick Medium");
         Assert.Equal("LockpickingUI", scene.player.input.currentActionMap.name);
         scene.Execute("close");
@@ -175,5 +165,115 @@ public class GameTests
         lootingPoint.allItems.Add(new ItemInInventory { externalItemID = Scene.PickID, amount = 1 });
         lootingPoint.RetrieveItemsFromDatabase();
         Assert.Same(entry.item, lootingPoint.allItems[0].item);
+    }
+
+    /// <summary>
+    /// A scene whose HOME holds the avatar folders Aria, with shot_Harbor.png at 64x32, and Bram,
+    /// empty; the gallery is listed and Aria opened.
+    /// </summary>
+    static Scene OpenedGallery(out string harbor)
+    {
+        string home = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(home, "Documents"));
+        System.Environment.SetEnvironmentVariable("HOME", home);
+        Directory.CreateDirectory(Path.Combine(MyGallery.ScreenshotsFolder, "Bram"));
+        harbor = Path.Combine(Directory.CreateDirectory(Path.Combine(MyGallery.ScreenshotsFolder, "Aria")).FullName, "shot_Harbor.png");
+        var png = new byte[24];
+        new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82 }.CopyTo(png, 0);
+        BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(16), 64);
+        BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(20), 32);
+        File.WriteAllBytes(harbor, png);
+
+        Scene scene = Scene.Build();
+        scene.Execute("gallery");
+        scene.Execute("open " + scene.Folders().FindIndex(folder => folder.AvatarName.text == "Aria"));
+        return scene;
+    }
+
+    [Fact]
+    public void TheGalleryListsOneWiredButtonPerAvatarFolder()
+    {
+        Scene scene = OpenedGallery(out string harbor);
+        Assert.Equal(new[] { "Aria", "Bram" }, scene.Folders().Select(folder => folder.AvatarName.text).OrderBy(name => name));
+        AvatarFolderName aria = scene.Folders().Single(folder => folder.AvatarName.text == "Aria");
+        Assert.Equal(Path.GetDirectoryName(harbor), aria.FolderPath);
+        Assert.Same(scene.imagesContainer, aria.ImagesContainer);
+        Assert.Same(scene.gallery.gameObject, aria.MyGalleryGO);
+        Assert.Same(scene.gallery.source, aria.GetComponent<ButtonSounds>().source);
+
+        scene.Execute("gallery");
+        Assert.Equal(2, scene.Folders().Count);
+        scene.gallery.ClearAllFolders();
+        Assert.Empty(scene.Folders());
+        scene.gallery.RefreshScreenshotList();
+        Assert.Equal(new[] { "Aria", "Bram" }, scene.Folders().Select(folder => folder.AvatarName.text).OrderBy(name => name));
+        Assert.All(scene.Folders(), folder => Assert.Null(folder.FolderPath));
+    }
+
+    [Fact]
+    public void OpeningAFolderShowsItsScreenshotsInPlaceOfTheOthers()
+    {
+        Scene scene = OpenedGallery(out string harbor);
+        GameObject entry = Assert.Single(scene.gallery.CreatedImagePrefab);
+        ScreenShotContent shot = entry.GetComponent<ScreenShotContent>();
+        Assert.Equal(harbor, shot.FileDir);
+        Assert.Same(scene.imagesContainer, entry.transform.parent);
+        Assert.Same(scene.gallery.source, shot.DeleteButton.source);
+        RawImage image = shot.Screenshot.GetComponent<RawImage>();
+        Assert.Equal((64, 32), (image.texture.width, image.texture.height));
+        Assert.Equal((160f, 80f), (image.rectTransform.sizeDelta.x, image.rectTransform.sizeDelta.y));
+
+        scene.Execute("open " + scene.Folders().FindIndex(folder => folder.AvatarName.text == "Bram"));
+        Assert.False(entry.activeSelf);
+        Assert.Empty(scene.gallery.CreatedImagePrefab);
+    }
+
+    [Fact]
+    public void ExpandingAScreenshotShowsItBigWithItsPlaceAndExtension()
+    {
+        Scene scene = OpenedGallery(out string harbor);
+        scene.Execute("expand 0");
+        Assert.Equal(("Harbor", ".png"), (scene.place.text, scene.extension.text));
+        Assert.Equal((640f, 320f), (scene.gallery.BigImage.rectTransform.sizeDelta.x, scene.gallery.BigImage.rectTransform.sizeDelta.y));
+        Assert.Equal(harbor, scene.gallery.FileDir);
+    }
+
+    [Fact]
+    public void DeletingRemovesTheFileAndAMissingFileLoadsNoTexture()
+    {
+        Scene scene = OpenedGallery(out string harbor);
+        scene.Execute("delete 0");
+        Assert.False(File.Exists(harbor));
+
+        ScreenShotContent shot = scene.gallery.CreatedImagePrefab[0].GetComponent<ScreenShotContent>();
+        RawImage image = shot.Screenshot.GetComponent<RawImage>();
+        image.texture = null;
+        shot.LoadCurrentImage(harbor);
+        Assert.Null(image.texture);
+    }
+
+    [Fact]
+    public void UploadingSendsTheScreenshotWithTitleAndDescription()
+    {
+        Scene scene = OpenedGallery(out string harbor);
+        scene.Execute("expand 0");
+        string log = Output(() => scene.Execute("upload Dawn | First light"));
+
+        Assert.Contains("TEST: {\"id\":1,\"fileName\":\"image_1.png\",\"bytes\":24}", log);
+        Assert.Equal(File.ReadAllBytes(harbor), File.ReadAllBytes(Path.Combine(scene.community.folder, "image_1.png")));
+        var post = Assert.Single(scene.community.posts);
+        Assert.Equal(("Dawn", "First light"), (post["caption"], post["description"]));
+    }
+
+    [Fact]
+    public void AnUploadWithAWrongTokenIsRefusedAndTheRefusalLogged()
+    {
+        Scene scene = OpenedGallery(out string harbor);
+        scene.Execute("expand 0");
+        scene.account.BearerID = "wrong";
+        string log = Output(() => scene.Execute("upload Dawn | First light"));
+
+        Assert.Contains("TEST: {\"error\":\"invalid token\"}", log);
+        Assert.Empty(scene.community.posts);
     }
 }
