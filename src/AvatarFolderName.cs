@@ -23,7 +23,7 @@ namespace RPGCreationKit
             MyGallery MG = MyGalleryGO.GetComponent<MyGallery>();
             for (int i = 0; i < MG.CreatedImagePrefab.Count; i++)
             {
-                MG.CreatedImagePrefab[i].SetActive(false);
+                Destroy(MG.CreatedImagePrefab[i]);
             }
             MG.CreatedImagePrefab.Clear();
 

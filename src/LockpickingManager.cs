@@ -68,9 +68,9 @@ namespace RPGCreationKit
             curDoor = _door;
 
             angle = 0;
-            // Int overload, so the upper bound is exclusive and target is a whole number from -140
-            // to 140.
-            target = UnityEngine.Random.Range(-140, 141);
+            // Int overload, so the upper bound is exclusive and target is a whole number from -90
+            // to 90, the angles the pick reaches.
+            target = UnityEngine.Random.Range(-90, 91);
 
             // Refilled to 5 only once spent, so a partly used pick keeps its remaining uses on the
             // next lock.

@@ -99,14 +99,13 @@ namespace RPGCreationKit
             }
         }
         /// <summary>
-        /// Instances are deactivated, not destroyed. The list is emptied so the next refresh starts
-        /// from zero.
+        /// Instances are destroyed. The list is emptied so the next refresh starts from zero.
         /// </summary>
         public void ClearAllFolders()
         {
             for (int i = 0; i < CreatedFolderPrefab.Count; i++)
             {
-                CreatedFolderPrefab[i].SetActive(false);
+                Destroy(CreatedFolderPrefab[i]);
             }
             CreatedFolderPrefab.Clear();
         }

@@ -33,7 +33,7 @@ namespace RPGCreationKit
             // Loaded asynchronously, so the texture appears a frame or more after the call.
             yield return WWW.SendWebRequest();
             
-            if (WWW.result != UnityWebRequest.Result.ConnectionError)
+            if (WWW.result == UnityWebRequest.Result.Success)
             {
                 Screenshot.GetComponent<RawImage>().texture = DownloadHandlerTexture.GetContent(WWW);
                 Screenshot.GetComponent<RawImage>().SetNativeSize();

@@ -40,6 +40,14 @@ namespace UnityEngine
             }
             return copy;
         }
+
+        /// <summary>
+        /// Takes a GameObject out of the scene, off its parent.
+        /// </summary>
+        public static void Destroy(Object obj)
+        {
+            ((GameObject)obj).transform.parent = null;
+        }
     }
 
     public class Component : Object

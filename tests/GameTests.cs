@@ -59,17 +59,17 @@ public class GameTests
     public void TurningThePickToTheTargetUnlocksTheDoor()
     {
         Scene scene = Scene.Build();
-        do
+        for (int lockNumber = 0; lockNumber < 12; lockNumber++)
         {
-            scene.Execute("pick VeryEasy");
-        }
-        while (Math.Abs(Target(scene)) > 100);
-        Assert.False(scene.player.controlsEnabled);
-        float target = Target(scene);
-        scene.Execute(FormattableString.Invariant($"move {-Math.Sign(target)} {Math.Abs(target) / 16}"));
+            scene.door.isLocked = true;
+            scene.Execute("pick VeryHard");
+            Assert.False(scene.player.controlsEnabled);
+            float target = Target(scene);
+            scene.Execute(FormattableString.Invariant($"move {-Math.Sign(target)} {Math.Abs(target) / 16}"));
 
-        Assert.Contains("pickSuccess", Output(() => scene.Execute("attempt")));
-        Assert.False(scene.door.isLocked);
+            Assert.Contains("pickSuccess", Output(() => scene.Execute("attempt")));
+            Assert.False(scene.door.isLocked);
+        }
         Assert.Equal(3, Picks());
         AssertStopped(scene);
     }
@@ -224,7 +224,7 @@ public class GameTests
         Assert.Equal((160f, 80f), (image.rectTransform.sizeDelta.x, image.rectTransform.sizeDelta.y));
 
         scene.Execute("open " + scene.Folders().FindIndex(folder => folder.AvatarName.text == "Bram"));
-        Assert.False(entry.activeSelf);
+        Assert.Null(entry.transform.parent);
         Assert.Empty(scene.gallery.CreatedImagePrefab);
     }
 
