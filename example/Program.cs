@@ -163,7 +163,7 @@ public class Scene
 
     public List<AvatarFolderName> Folders()
     {
-        return foldersContainer.Cast<Transform>().Where(folder => folder.gameObject.activeSelf).Select(folder => folder.GetComponent<AvatarFolderName>()).ToList();
+        return foldersContainer.Cast<Transform>().Select(folder => folder.GetComponent<AvatarFolderName>()).ToList();
     }
 
     ScreenShotContent Screenshot(string index)
