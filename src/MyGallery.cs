@@ -68,7 +68,7 @@ namespace RPGCreationKit
                 CreatedFolderPrefab.Add(A);
                 // Takes the first path segment after the screenshots folder. For example,
                 // "...\Screenshots\Aria" gives "Aria", with the platform's separator.
-                string Okay = Folders[i].Split(new string[] { Path.Combine("Firstborn", "Screenshots") + Path.DirectorySeparatorChar }, System.StringSplitOptions.None)[1].Split(Path.DirectorySeparatorChar.ToString(), System.StringSplitOptions.None)[0].Trim();
+                string Avatar = Folders[i].Split(new string[] { Path.Combine("Firstborn", "Screenshots") + Path.DirectorySeparatorChar }, System.StringSplitOptions.None)[1].Split(Path.DirectorySeparatorChar.ToString(), System.StringSplitOptions.None)[0].Trim();
                 
 
                 AvatarFolderName VA = A.GetComponent<AvatarFolderName>();
@@ -76,7 +76,7 @@ namespace RPGCreationKit
                 VA.ImagesContainer = ImagesContainer;
                 VA.MyGalleryGO = MyGalleryGO;
                 VA.GetComponent<ButtonSounds>().source = source;
-                VA.AvatarName.text = Okay;
+                VA.AvatarName.text = Avatar;
             }
         }
         /// <summary>
@@ -91,11 +91,11 @@ namespace RPGCreationKit
                 GameObject A = Instantiate(FolderPrefab, FoldersContainer);
                 CreatedFolderPrefab.Add(A);
 
-                string Okay = Folders[i].Split(new string[] { Path.Combine("Firstborn", "Screenshots") + Path.DirectorySeparatorChar }, System.StringSplitOptions.None)[1].Split(Path.DirectorySeparatorChar.ToString(), System.StringSplitOptions.None)[0].Trim();
-                Debug.Log(Okay);
+                string Avatar = Folders[i].Split(new string[] { Path.Combine("Firstborn", "Screenshots") + Path.DirectorySeparatorChar }, System.StringSplitOptions.None)[1].Split(Path.DirectorySeparatorChar.ToString(), System.StringSplitOptions.None)[0].Trim();
+                Debug.Log(Avatar);
 
                 AvatarFolderName VA = A.GetComponent<AvatarFolderName>();
-                VA.AvatarName.text = Okay;
+                VA.AvatarName.text = Avatar;
             }
         }
         /// <summary>
@@ -136,10 +136,10 @@ namespace RPGCreationKit
 
         public void UploadImage()
         {
-            StartCoroutine(PostTopicPostsA());
+            StartCoroutine(PostImage());
         }
 
-        IEnumerator PostTopicPostsA()
+        IEnumerator PostImage()
         {
             // Reads the whole file at FileDir and returns it as a data URI string.
             string A = Base64Encode(FileDir);
@@ -174,8 +174,8 @@ namespace RPGCreationKit
                 }
                 else
                 {
-                    string okaytesting = Regex.Unescape((www.downloadHandler.text));
-                    Debug.Log("TEST: " + okaytesting);
+                    string Response = Regex.Unescape(www.downloadHandler.text);
+                    Debug.Log("TEST: " + Response);
                 }
             }
         }
