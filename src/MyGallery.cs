@@ -123,13 +123,10 @@ namespace RPGCreationKit
         {
             // Expects names shaped like "<prefix>_<place>.<ext>". For example, "shot_Harbor.png"
             // gives "Harbor". A name without "_" throws IndexOutOfRangeException.
-            string DDD = A.Name.Split("_")[1].Split(".")[0].Trim();
-
-            FPlace.text = DDD;
+            FPlace.text = A.Name.Split("_")[1].Split(".")[0].Trim();
 
             // CreationTime is local time, formatted with the current culture.
-            DateTime B = A.CreationTime;
-            FTime.text = B.ToString();
+            FTime.text = A.CreationTime.ToString();
 
             FExtension.text = A.Extension;
         }
