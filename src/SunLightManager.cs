@@ -86,11 +86,11 @@ namespace RPGCreationKit
                         RenderSettings.sun = DirectionalLight;
                     }
 
-                    Color Ambient = Preset.DirectionalColor.Evaluate(TimeOfDay / 24);
+                    Color SunColor = Preset.DirectionalColor.Evaluate(TimeOfDay / 24);
 
-                    DirectionalLight.color = Ambient;
+                    DirectionalLight.color = SunColor;
                     // Gradient alpha scaled by 5. For example, alpha 0.2 gives exposure 1.
-                    RenderSettings.skybox.SetFloat("_Exposure", Ambient.a * 5);
+                    RenderSettings.skybox.SetFloat("_Exposure", SunColor.a * 5);
                 }
             }
             UpdateLighting(TimeOfDay / 24);
